@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class AndroidFiksuProvider : MonoBehaviour {
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}
