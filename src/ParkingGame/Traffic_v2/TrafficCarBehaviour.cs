@@ -1,0 +1,107 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace ParkingGame.Traffic_v2 {
+    /// <summary>
+    /// A traffic car: drives its Route (lane groups) at a fixed speed; at a crossing it asks to pass and waits
+    /// while refused, until the crossing tells it the light is green; once across it leaves the crossing.
+    /// </summary>
+    public class TrafficCarBehaviour : MonoBehaviour {
+
+        public float speed = 8f;
+        public List<TrafficLineGroup> Route = new List<TrafficLineGroup>();
+        public RouteWrapper RouteWrapper;
+        public TrafficCrossing crossing;
+
+        public bool OnCrossroad;
+        public bool WaitingOnCrossroad;
+        public TrafficCarBehaviour waitingFor;
+
+        private int pointIndex;
+        private bool crossingAsked;
+
+        public Vector3 CarPosition {
+            get { return transform.position; }
+        }
+
+        /// <summary>
+        /// Turn at the coming crossing: from the side the car comes in to the side its next group leaves from.
+        /// </summary>
+        public Direction CarTurnDirection {
+            get {
+                TrafficLineGroup next = ((RouteWrapperTraffic_v2)RouteWrapper).GetNextGroup();
+                if(Route.Count == 0 || next == null || crossing == null) {
+                    return Direction.Straight;
+                }
+                for(int side = 0; side < 4; side++) {
+                    if(crossing.OutgoingGroups((CrossroadSide)side).Contains(next)) {
+                        int turn = (side - (int)Route[0].incomingSide + 4) % 4;
+                        return turn == 1 ? Direction.Right : turn == 3 ? Direction.Left : Direction.Straight;
+                    }
+                }
+                return Direction.Straight;
+            }
+        }
+
+        void Awake() {
+            RouteWrapper = new RouteWrapperTraffic_v2(Route);
+        }
+
+        void OnEnable() {
+            TrafficManager.Instance.activeTrafficCars.Add(this);
+        }
+
+        void OnDisable() {
+            TrafficManager.Instance.activeTrafficCars.Remove(this);
+        }
+
+        public void NotifyIsGreenLight() {
+            WaitingOnCrossroad = false;
+            EnterCrossing();
+        }
+
+        private void EnterCrossing() {
+            ((RouteWrapperTraffic_v2)RouteWrapper).currentIndex = 1;
+            pointIndex = 0;
+        }
+
+        void Update() {
+            if(Route.Count == 0 || WaitingOnCrossroad) {
+                return;
+            }
+            RouteWrapperTraffic_v2 wrapper = (RouteWrapperTraffic_v2)RouteWrapper;
+            TrafficLineGroup group = wrapper.GetCurrentGroup();
+            if(group == null || group.points.Count == 0) {
+                return;
+            }
+
+            if(pointIndex >= group.points.Count) {
+                if(wrapper.currentIndex == 0 && crossing != null && !crossingAsked) {
+                    // End of the incoming lane: ask the crossing.
+                    crossingAsked = true;
+                    if(crossing.IsCrossroadFree(Route[0], this)) {
+                        EnterCrossing();
+                    }
+                } else if(wrapper.currentIndex == 1) {
+                    // End of the outgoing lane: the crossing is behind.
+                    if(crossing != null) {
+                        crossing.RemoveCarFromCrossRoad(this);
+                        wrapper.lastCrossing = crossing;
+                        crossing = null;
+                    }
+                    Route.RemoveAt(0);
+                    wrapper.currentIndex = 0;
+                    crossingAsked = false;
+                    pointIndex = 0;
+                }
+                return;
+            }
+
+            Vector3 target = group.points[pointIndex].transform.position;
+            transform.position = Vector3.MoveTowards(transform.position, target, speed * Time.deltaTime);
+            if(transform.position == target) {
+                pointIndex++;
+            }
+        }
+    }
+}

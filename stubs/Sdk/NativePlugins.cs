@@ -1,0 +1,84 @@
+// Stand-ins for native iOS/Android plug-ins and device services that src/ calls:
+// PMWKTagsBinding (native web-view tag player), PushNotificationsIOS (Pushwoosh push plug-in),
+// InstalledApps (the device's installed apps), AndroidBilling (Google Play billing: answers unpaid, owning
+// nothing unless a test's own call adds a purchase) and exSpriteFont (ex2D's text sprite component).
+// Their device-side actions come from the host through UnityHost.Device.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class PMWKTagsBinding
+{
+    internal static readonly Dictionary<string, string> readyTags = new Dictionary<string, string>();
+    internal static readonly List<string> shownTags = new List<string>();
+
+    private static void Report(string message, string placement)
+    {
+        GameObject manager = GameObject.Find("PMWKTagsManager");
+        if (manager != null) manager.SendMessage(message, placement);
+    }
+
+    public static void LoadTag(string placement, string tag)
+    {
+        if (string.IsNullOrEmpty(tag))
+        {
+            readyTags.Remove(placement);
+            Report("TagLoadFail", placement);
+            return;
+        }
+        readyTags[placement] = tag;
+        Report("TagLoadSuccess", placement);
+    }
+
+    public static bool IsTagReady(string placement) { return readyTags.ContainsKey(placement); }
+
+    public static void ShowTag(string placement)
+    {
+        if (!readyTags.Remove(placement)) return;
+        shownTags.Add(placement);
+        Report("TagDisplaySuccess", placement);
+    }
+}
+
+public class PushNotificationsIOS : MonoBehaviour
+{
+    internal static bool alertEnabled = true;
+
+    public static event Action<string, string> ReceivePushEvent;
+    public static event Action<string, string, string> ReceivePushWithParamsEvent;
+    public static event Action<string, Dictionary<string, object>> ReceivedLocalNotifEvent;
+
+    internal static void Reset()
+    {
+        alertEnabled = true;
+        ReceivePushEvent = null;
+        ReceivePushWithParamsEvent = null;
+        ReceivedLocalNotifEvent = null;
+    }
+
+    internal static void DeliverPush(string json, string when) { if (ReceivePushEvent != null) ReceivePushEvent(json, when); }
+    internal static void DeliverPushWithParams(string text, string data, string type) { if (ReceivePushWithParamsEvent != null) ReceivePushWithParamsEvent(text, data, type); }
+    internal static void DeliverLocalNotification(string when, Dictionary<string, object> userInfo) { if (ReceivedLocalNotifEvent != null) ReceivedLocalNotifEvent(when, userInfo); }
+
+    public static void SetPushnotificationAlertEnable(bool enable) { alertEnabled = enable; }
+}
+
+public static class InstalledApps
+{
+    internal static readonly HashSet<string> apps = new HashSet<string>();
+    public static bool IsInstalled(string appId) { return apps.Contains(appId); }
+}
+
+public static class AndroidBilling
+{
+    internal static readonly List<string> owned = new List<string>();
+    public static string[] GetOwnedProducts() { return owned.ToArray(); }
+    public static bool ConsumeProduct(string sku) { return owned.Remove(sku); }
+}
+
+public class exSpriteFont : MonoBehaviour
+{
+    public string text = string.Empty;
+    public Color topColor = Color.white;
+    public Color botColor = Color.white;
+}
