@@ -1,6 +1,6 @@
 // Web-server stand-in for the studio's servers (remote config, tag files, campaigns, icons, the game's
-// upload endpoint): an HttpListener on 127.0.0.1. GET serves files from a folder; POST stores the body
-// under the same path. Point the code at it with UNITY_WWW_REDIRECT = Url.
+// upload endpoint): an HttpListener on 127.0.0.1. GET serves files from a folder (a file named with the
+// query, e.g. "lookup?id=1", is served first); POST stores the body under the same path. Point the code at it with UNITY_WWW_REDIRECT = Url.
 using System;
 using System.IO;
 using System.Net;
@@ -43,6 +43,8 @@ namespace UnityHost
         private void Handle(HttpListenerContext context)
         {
             string path = Path.Combine(Folder, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/'));
+            string withQuery = path + Uri.UnescapeDataString(context.Request.Url.Query);
+            if (File.Exists(withQuery)) path = withQuery;
             HttpListenerResponse response = context.Response;
             try
             {

@@ -14,8 +14,44 @@ namespace Tests
     /// </summary>
     public abstract class TestScene
     {
+        private static WebServer server;
+
+        /// <summary>The studio's servers, on this machine; every http(s) URL of the game goes to it.</summary>
+        protected static WebServer Server
+        {
+            get
+            {
+                if (server == null)
+                {
+                    server = new WebServer(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "unity-host-www-" + Guid.NewGuid().ToString("N")));
+                    Environment.SetEnvironmentVariable("UNITY_WWW_REDIRECT", server.Url);
+                }
+                return server;
+            }
+        }
+
+        protected static void Serve(string path, string content)
+        {
+            string file = System.IO.Path.Combine(Server.Folder, path);
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
+            System.IO.File.WriteAllText(file, content);
+        }
+
+        protected const string ConfigPath = "configs/parking_driver.xml";
+
+        /// <summary>Serves the remote config with these elements and starts the Plugin Manager as the game does.</summary>
+        protected static void StartPluginManager(UnityEngine.RuntimePlatform platform, string configElements)
+        {
+            Host.SetPlatform(platform);
+            if (configElements != null) Serve(ConfigPath, "<appstore>" + configElements + "</appstore>");
+            PluginManager.StartPluginManager();
+            Assert.True(Host.RunUntil(() => PluginManager.IsPluginManagerReady, 10));
+        }
+
         protected TestScene()
         {
+            if (System.IO.Directory.Exists(Server.Folder)) System.IO.Directory.Delete(Server.Folder, true);
+            System.IO.Directory.CreateDirectory(Server.Folder);
             Host.EchoLogs(false);
             ResetStatics(typeof(PluginManager).Assembly);
             Host.Reset();

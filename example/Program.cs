@@ -1,0 +1,36 @@
+// The example: plays the Unity host for a game scene, on this machine. It serves the studio's remote
+// config from www/ with the web-server stand-in, starts the scene and prints the game's log.
+// Usage: dotnet run --project example [android|ios]
+using System;
+using System.IO;
+using UnityEngine;
+using UnityHost;
+
+public static class Program
+{
+    public static void Main(string[] args)
+    {
+        bool ios = args.Length > 0 && args[0].ToLower() == "ios";
+        using (WebServer server = new WebServer(Path.Combine(AppContext.BaseDirectory, "www")))
+        {
+            Environment.SetEnvironmentVariable("UNITY_WWW_REDIRECT", server.Url);
+            Host.Reset();
+            Host.SetPlatform(ios ? RuntimePlatform.IPhonePlayer : RuntimePlatform.Android);
+            Host.SetOperatingSystem(ios ? "iPhone OS 9.3.2" : "Android OS 9 / API-28");
+            PM.Utils.PMLogger.DEBUG = true;
+
+            // The game scene holds the Plugin Manager's Tester GUI, which starts the Plugin Manager.
+            PMTesterGUI testerGUI = new GameObject("PMTesterGUI").AddComponent<PMTesterGUI>();
+            testerGUI.Sequence = "TL;TR;BR;";
+
+            Host.RunUntil(() => PluginManager.IsPluginManagerReady);
+            Host.Frames(5);
+
+            PMProvidersManager providers = GameObject.Find("PMProvidersManager").GetComponent<PMProvidersManager>();
+            System.Console.WriteLine("== Plugin Manager ready: " + PluginManager.IsPluginManagerReady
+                + ", platform: " + Application.platform
+                + ", providers initialized: " + string.Join(", ", providers.GetProviders().Keys)
+                + ", Tester GUI enabled: " + testerGUI.EnableGUI);
+        }
+    }
+}
