@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Reflection;
 using UnityHost;
 using Xunit;
@@ -64,18 +66,32 @@ namespace Tests
             Host.Restart();
         }
 
+        private static Dictionary<FieldInfo, object> initialStatics;
+
+        // Static fields go back to the values their initializers gave them (a fresh empty collection or document
+        // where the initializer created one).
         private static void ResetStatics(Assembly assembly)
         {
-            foreach (Type type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+            if (initialStatics == null)
             {
-                FieldInfo[] fields = type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .Where(f => !f.IsLiteral).ToArray();
-                if (fields.Length == 0) continue;
-                foreach (FieldInfo f in fields.Where(f => !f.IsInitOnly))
+                initialStatics = new Dictionary<FieldInfo, object>();
+                foreach (Type type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
                 {
-                    f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                    RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                    foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (!f.IsLiteral && !f.IsInitOnly) initialStatics[f] = f.GetValue(null);
+                    }
                 }
-                if (type.TypeInitializer != null && !fields.Any(f => f.IsInitOnly)) type.TypeInitializer.Invoke(null, null);
+            }
+            foreach (KeyValuePair<FieldInfo, object> field in initialStatics)
+            {
+                object value = field.Value;
+                if (value != null && !(value is string) && !(value is Delegate) && !value.GetType().IsValueType)
+                {
+                    value = Activator.CreateInstance(value.GetType(), true);
+                }
+                field.Key.SetValue(null, value);
             }
         }
     }

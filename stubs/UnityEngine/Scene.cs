@@ -262,7 +262,7 @@ namespace UnityEngine
             RunInvokes();
             RunCoroutines(false);
             GUI.BeginPass();
-            foreach (Behaviour b in Live().ToList()) if (b.isActiveAndEnabled && b is MonoBehaviour) Call(b, "OnGUI");
+            foreach (Behaviour b in Live().ToList()) if (b.isActiveAndEnabled && b.started && b is MonoBehaviour) Call(b, "OnGUI");
             GUI.EndPass();
             RunCoroutines(true);
             FlushDestroyed();
