@@ -31,6 +31,13 @@ public static class Program
                 + ", platform: " + Application.platform
                 + ", providers initialized: " + string.Join(", ", providers.GetProviders().Keys)
                 + ", Tester GUI enabled: " + testerGUI.EnableGUI);
+
+            // The player opens the More Games window and taps the banner.
+            BRANODEX.MoreGames.ValvitixMoreGamesWindowManager moreGames = Scenes.MoreGamesWindow();
+            Host.RunFor(1f);
+            Host.ClickUI(moreGames.banner.gameObject);
+            System.Console.WriteLine("== More Games icons: " + string.Join(", ", moreGames.ShownIcons.ConvertAll(i => i.appName.text))
+                + ", store opened: " + Host.OpenedUrls[Host.OpenedUrls.Count - 1]);
         }
     }
 }

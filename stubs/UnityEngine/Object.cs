@@ -97,11 +97,14 @@ namespace UnityEngine
             active = value;
             if (value)
             {
-                foreach (Component c in GetComponentsInChildren<Component>(true).ToList())
+                // Awake for the whole hierarchy first, then OnEnable, as when a scene's objects are loaded.
+                List<Component> all = GetComponentsInChildren<Component>(true).Where(c => c.gameObject.activeInHierarchy).ToList();
+                foreach (Component c in all.Where(c => !c.awoken).ToList())
                 {
-                    if (c.gameObject.activeInHierarchy && !c.awoken) Scene.Wake(c);
-                    else if (c is Behaviour b && b.isActiveAndEnabled && !before.Contains(b)) Scene.Call(b, "OnEnable");
+                    c.awoken = true;
+                    Scene.Call(c, "Awake");
                 }
+                foreach (Behaviour b in all.OfType<Behaviour>()) if (b.isActiveAndEnabled && !before.Contains(b)) Scene.Call(b, "OnEnable");
             }
             else
             {

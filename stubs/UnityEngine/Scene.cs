@@ -94,7 +94,7 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 foreach (Transform child in go.transform.children.ToList()) DestroyNow(child.gameObject);
-                foreach (Component c in go.components.ToList()) DestroyNow(c);
+                foreach (Component c in go.components.Skip(1).ToList()) DestroyNow(c);
                 go.destroyed = true;
                 go.transform.SetParent(null, false);
                 objects.Remove(go);
