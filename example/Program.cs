@@ -38,6 +38,19 @@ public static class Program
             Host.ClickUI(moreGames.banner.gameObject);
             System.Console.WriteLine("== More Games icons: " + string.Join(", ", moreGames.ShownIcons.ConvertAll(i => i.appName.text))
                 + ", store opened: " + Host.OpenedUrls[Host.OpenedUrls.Count - 1]);
+
+            // The parking level: the countdown releases the car, the player drives through the waypoints
+            // (the GPS then targets the nearest traffic point) and parks: the level is won.
+            Level level = Level.Load();
+            Host.RunUntil(() => level.car.CanDrive, 600);
+            Host.ClickUI(level.viewButton.gameObject);
+            level.DriveTo(new Vector3(0, 0, 20));
+            level.DriveTo(new Vector3(20, 0, 20));
+            level.gameManager.FinishGame(ParkingGame.Scoring.GameResult.Win);
+            System.Console.WriteLine("== Level won in " + level.gameManager.ElapsedTime.ToString("F2") + " s, best time "
+                + level.gameManager.CurrentScoreData.TimeBest.ToString("F2") + " s, GPS target: "
+                + ParkingGame.Gameplay.Controllers.InGame.TrafficGPS.Instance.Target.point.name
+                + ", camera: " + ParkingGame.Cameras.CameraSettingsManager.Instance.CurrentType);
         }
     }
 }
