@@ -42,7 +42,7 @@ public static class Program
             // The parking level: the countdown releases the car, the player drives through the waypoints
             // (the GPS then targets the nearest traffic point) and parks: the level is won.
             Level level = Level.Load();
-            Host.RunUntil(() => level.car.CanDrive, 600);
+            Host.RunUntil(() => level.gameManager.IsStarted, 600);
             Host.ClickUI(level.viewButton.gameObject);
             level.DriveTo(new Vector3(0, 0, 20));
             level.DriveTo(new Vector3(20, 0, 20));
