@@ -42,15 +42,23 @@ public static class Program
             // The parking level: the countdown releases the car, the player drives through the waypoints
             // (the GPS then targets the nearest traffic point) and parks: the level is won.
             Level level = Level.Load();
+            Junction junction = Junction.Build(level, new Vector3(0, 0, 200), false);
+            ParkingGame.Traffic_v2.TrafficCarBehaviour[] cars = {
+                junction.AddCar(0, 2), junction.AddCar(1, 3), junction.AddCar(2, 3, 1), junction.AddCar(3, 0) };
             Host.RunUntil(() => level.gameManager.IsStarted, 600);
             Host.ClickUI(level.viewButton.gameObject);
             level.DriveTo(new Vector3(0, 0, 20));
             level.DriveTo(new Vector3(20, 0, 20));
+            // Meanwhile the traffic crossing's lights cycle and its cars take turns.
+            Host.RunFor(30f);
+            System.Console.WriteLine("== Crossing lights: " + string.Join(", ", junction.crossing.lightsStates)
+                + ", traffic cars across: " + System.Array.FindAll(cars, c => c.Route.Count == 1).Length + " of " + cars.Length);
             level.gameManager.FinishGame(ParkingGame.Scoring.GameResult.Win);
             System.Console.WriteLine("== Level won in " + level.gameManager.ElapsedTime.ToString("F2") + " s, best time "
                 + level.gameManager.CurrentScoreData.TimeBest.ToString("F2") + " s, GPS target: "
                 + ParkingGame.Gameplay.Controllers.InGame.TrafficGPS.Instance.Target.point.name
                 + ", camera: " + ParkingGame.Cameras.CameraSettingsManager.Instance.CurrentType);
+
         }
     }
 }

@@ -154,3 +154,97 @@ public class Level
         }
     }
 }
+
+/// <summary>A four-way crossing of the level with its lights and lanes, and the traffic cars driving it.</summary>
+public class Junction
+{
+    public ParkingGame.Traffic_v2.TrafficCrossing crossing;
+    public ParkingGame.Traffic_v2.TrafficManager traffic;
+    public ParkingGame.Gameplay.GameStateRecorder recorder;
+    public Transform[] lights = new Transform[4];
+    public ParkingGame.Traffic_v2.TrafficLineGroup[,] incoming = new ParkingGame.Traffic_v2.TrafficLineGroup[4, 2];
+    public ParkingGame.Traffic_v2.TrafficLineGroup[] outgoing = new ParkingGame.Traffic_v2.TrafficLineGroup[4];
+    private Vector3 center;
+    private int nextGroupId;
+
+    // Direction from the center towards each side: Bottom (south), Right (east), Top (north), Left (west).
+    private static readonly Vector3[] toSide = { new Vector3(0, 0, -1), new Vector3(1, 0, 0), new Vector3(0, 0, 1), new Vector3(-1, 0, 0) };
+
+    private static Vector3 RightOf(int side) { return new Vector3(toSide[side].z, 0, -toSide[side].x) * -1; }
+
+    private ParkingGame.Traffic_v2.TrafficLineGroup Group(Transform parent, string name, int side, int lane, params Vector3[] points)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        ParkingGame.Traffic_v2.TrafficLineGroup group = go.AddComponent<ParkingGame.Traffic_v2.TrafficLineGroup>();
+        group.groupId = nextGroupId++;
+        group.groupType = lane;
+        group.incomingSide = (ParkingGame.Traffic_v2.CrossroadSide)side;
+        foreach (Vector3 p in points)
+        {
+            GameObject point = new GameObject(name + "_point");
+            point.transform.SetParent(go.transform, false);
+            point.transform.position = p;
+            group.points.Add(point.AddComponent<ParkingGame.Traffic_v2.TrafficPoint>());
+        }
+        return group;
+    }
+
+    /// <summary>Adds the crossing (two incoming lanes and one outgoing lane a side) at center; lights cycle unless alwaysGreen.</summary>
+    public static Junction Build(Level level, Vector3 center, bool alwaysGreen, bool rightOnRed = false)
+    {
+        Junction j = new Junction { center = center };
+        GameObject director = level.gameManager.gameObject;
+        j.traffic = director.GetComponent<ParkingGame.Traffic_v2.TrafficManager>() ?? director.AddComponent<ParkingGame.Traffic_v2.TrafficManager>();
+        j.traffic.allowsGoRightOnRed = rightOnRed;
+        j.recorder = director.GetComponent<ParkingGame.Gameplay.GameStateRecorder>() ?? director.AddComponent<ParkingGame.Gameplay.GameStateRecorder>();
+
+        GameObject go = new GameObject("Crossing");
+        go.SetActive(false);
+        go.transform.SetParent(level.root.transform, false);
+        go.transform.position = center;
+        j.crossing = go.AddComponent<ParkingGame.Traffic_v2.TrafficCrossing>();
+        j.crossing.allwaysGreen = alwaysGreen;
+        for (int side = 0; side < 4; side++)
+        {
+            Vector3 edge = center + toSide[side] * 8, far = center + toSide[side] * 40, right = RightOf(side);
+            // Cars come in on the right-hand lanes (lane 0 outermost) and leave on the other half of the road.
+            j.incoming[side, 0] = j.Group(go.transform, "In" + side + "_0", side, 0, edge + right * 3);
+            j.incoming[side, 1] = j.Group(go.transform, "In" + side + "_1", side, 1, edge + right * 1);
+            j.outgoing[side] = j.Group(go.transform, "Out" + side, side, 0, edge - right * 2, far - right * 2);
+            j.crossing.IncommingGroups((ParkingGame.Traffic_v2.CrossroadSide)side).AddRange(new[] { j.incoming[side, 0], j.incoming[side, 1] });
+            j.crossing.OutgoingGroups((ParkingGame.Traffic_v2.CrossroadSide)side).Add(j.outgoing[side]);
+
+            GameObject lightsObject = new GameObject("Lights" + side);
+            lightsObject.transform.SetParent(go.transform, false);
+            foreach (string color in new[] { "RED", "ORANGE", "GREEN" })
+            {
+                GameObject bulb = new GameObject(color);
+                bulb.transform.SetParent(lightsObject.transform, false);
+                bulb.AddComponent<Renderer>();
+            }
+            j.lights[side] = lightsObject.transform;
+        }
+        j.crossing.bottomLights = j.lights[0];
+        j.crossing.rightLights = j.lights[1];
+        j.crossing.topLights = j.lights[2];
+        j.crossing.leftLights = j.lights[3];
+        go.SetActive(true);
+        return j;
+    }
+
+    /// <summary>A traffic car coming from one side in a lane, dist units before its stop line, leaving through another side.</summary>
+    public ParkingGame.Traffic_v2.TrafficCarBehaviour AddCar(int from, int to, int lane = 0, float dist = 0.1f)
+    {
+        GameObject go = new GameObject("Car" + from + to + lane + "_" + dist);
+        go.SetActive(false);
+        ParkingGame.Traffic_v2.TrafficLineGroup lane0 = incoming[from, lane];
+        go.transform.position = lane0.points[0].transform.position + toSide[from] * dist;
+        ParkingGame.Traffic_v2.TrafficCarBehaviour car = go.AddComponent<ParkingGame.Traffic_v2.TrafficCarBehaviour>();
+        car.Route.Add(lane0);
+        car.Route.Add(outgoing[to]);
+        car.crossing = crossing;
+        go.SetActive(true);
+        return car;
+    }
+}

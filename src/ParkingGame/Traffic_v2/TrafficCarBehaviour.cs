@@ -3,8 +3,8 @@ using UnityEngine;
 
 namespace ParkingGame.Traffic_v2 {
     /// <summary>
-    /// A traffic car: drives its Route (lane groups) at a fixed speed; at a crossing it asks to pass and waits
-    /// while refused, until the crossing tells it the light is green; once across it leaves the crossing.
+    /// A traffic car: drives its Route (lane groups) at a fixed speed; at the end of its lane it asks the crossing
+    /// to pass and waits while refused, until the crossing tells it the light is green; once across it leaves the crossing.
     /// </summary>
     public class TrafficCarBehaviour : MonoBehaviour {
 
@@ -71,28 +71,18 @@ namespace ParkingGame.Traffic_v2 {
             }
             RouteWrapperTraffic_v2 wrapper = (RouteWrapperTraffic_v2)RouteWrapper;
             TrafficLineGroup group = wrapper.GetCurrentGroup();
-            if(group == null || group.points.Count == 0) {
+            if(group == null) {
                 return;
             }
 
             if(pointIndex >= group.points.Count) {
-                if(wrapper.currentIndex == 0 && crossing != null && !crossingAsked) {
-                    // End of the incoming lane: ask the crossing.
+                // End of the incoming lane: ask the crossing.
+                if(wrapper.currentIndex == 0 && crossing != null && !crossingAsked && wrapper.GetNextGroup() != null) {
                     crossingAsked = true;
+                    wrapper.lastCrossing = crossing;
                     if(crossing.IsCrossroadFree(Route[0], this)) {
                         EnterCrossing();
                     }
-                } else if(wrapper.currentIndex == 1) {
-                    // End of the outgoing lane: the crossing is behind.
-                    if(crossing != null) {
-                        crossing.RemoveCarFromCrossRoad(this);
-                        wrapper.lastCrossing = crossing;
-                        crossing = null;
-                    }
-                    Route.RemoveAt(0);
-                    wrapper.currentIndex = 0;
-                    crossingAsked = false;
-                    pointIndex = 0;
                 }
                 return;
             }
@@ -101,7 +91,19 @@ namespace ParkingGame.Traffic_v2 {
             transform.position = Vector3.MoveTowards(transform.position, target, speed * Time.deltaTime);
             if(transform.position == target) {
                 pointIndex++;
+                if(wrapper.currentIndex == 1 && pointIndex == 1) {
+                    LeaveCrossing(wrapper);
+                }
             }
+        }
+
+        // At the first point of the next group the crossing is behind.
+        private void LeaveCrossing( RouteWrapperTraffic_v2 wrapper ) {
+            crossing.RemoveCarFromCrossRoad(this);
+            crossing = null;
+            crossingAsked = false;
+            Route.RemoveAt(0);
+            wrapper.currentIndex = 0;
         }
     }
 }

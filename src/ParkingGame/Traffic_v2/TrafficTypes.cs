@@ -32,7 +32,7 @@ namespace ParkingGame.Traffic_v2 {
     }
 
     /// <summary>
-    /// Wraps a traffic car's route: the crossing it last passed.
+    /// Wraps a traffic car's route: the crossing it came to last.
     /// </summary>
     public class RouteWrapper {
         public TrafficCrossing lastCrossing;
