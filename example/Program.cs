@@ -42,10 +42,15 @@ public static class Program
             // The parking level: the countdown releases the car, the player drives through the waypoints
             // (the GPS then targets the nearest traffic point) and parks: the level is won.
             Level level = Level.Load();
+            level.ghosts.recordOnStart = true;
+            level.ghosts.saveOnGameFinish = true;
+            CyroRex.GhostLevelElement levelGhost = new GameObject("LevelGhost").AddComponent<CyroRex.GhostLevelElement>();
+            levelGhost.delayStart = 4f;
             Junction junction = Junction.Build(level, new Vector3(0, 0, 200), false);
             ParkingGame.Traffic_v2.TrafficCarBehaviour[] cars = {
                 junction.AddCar(0, 2), junction.AddCar(1, 3), junction.AddCar(2, 3, 1), junction.AddCar(3, 0) };
             Host.RunUntil(() => level.gameManager.IsStarted, 600);
+            level.car.GetComponent<CyroRex.GhostRecorder>().uploadOnSave = true;
             Host.ClickUI(level.viewButton.gameObject);
             level.DriveTo(new Vector3(0, 0, 20));
             level.DriveTo(new Vector3(20, 0, 20));
@@ -58,6 +63,10 @@ public static class Program
                 + level.gameManager.CurrentScoreData.TimeBest.ToString("F2") + " s, GPS target: "
                 + ParkingGame.Gameplay.Controllers.InGame.TrafficGPS.Instance.Target.point.name
                 + ", camera: " + ParkingGame.Cameras.CameraSettingsManager.Instance.CurrentType);
+            Host.Frames(2);
+            System.Console.WriteLine("== Level ghost: " + level.ghosts.ghostCar.state + " at " + level.ghosts.ghostCar.transform.position
+                + ", recorded ghost: " + level.ghosts.GetRecordedGhost().records.Count + " samples, uploaded: "
+                + File.Exists(Path.Combine(server.Folder, "ghosts", "ghost_Normal_Career_Sedan_Level1.ghost")));
 
         }
     }

@@ -74,6 +74,7 @@ public class Level
     public ToggleView viewButton;
     public ParkingGame.Waypoints.WaypointManager waypoints;
     public ParkingGame.Traffic_v2.SetTargetOnWaypointsFinish gpsTarget;
+    public CyroRex.GhostManager ghosts;
 
     private static GameObject Add(Transform parent, string name, Vector3 position)
     {
@@ -103,6 +104,8 @@ public class Level
         director.AddComponent<ParkingGame.Cameras.CameraSettingsManager>();
         director.AddComponent<ParkingGame.Gameplay.Controllers.InGame.TrafficGPS>();
         level.waypoints = director.AddComponent<ParkingGame.Waypoints.WaypointManager>();
+        level.ghosts = director.AddComponent<CyroRex.GhostManager>();
+        RegisterGhostPrefab();
 
         level.car = Add(t, "Car", Vector3.zero).AddComponent<ParkingGame.Gameplay.Car>();
 
@@ -142,6 +145,17 @@ public class Level
 
         level.root.SetActive(true);
         return level;
+    }
+
+    /// <summary>The ghost car prefab (Resources/Ghosts/Ghost_Sedan, an engine asset): a body that plays the ghost run.</summary>
+    public static void RegisterGhostPrefab()
+    {
+        GameObject prefab = new GameObject("Ghost_Sedan");
+        prefab.SetActive(false);
+        GameObject body = new GameObject("Body");
+        body.transform.SetParent(prefab.transform, false);
+        body.AddComponent<CyroRex.GhostPlayer>();
+        UnityHost.Host.RegisterPrefab("Ghosts/Ghost_Sedan", prefab);
     }
 
     /// <summary>The player drives the car to a position (one step a frame, as a driven car moves).</summary>

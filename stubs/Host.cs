@@ -61,6 +61,14 @@ namespace UnityHost
         public static void EchoLogs(bool echo) { UnityEngine.Debug.echo = echo; }
         public static void RegisterResource(string path, UnityEngine.Object asset) { UnityEngine.Resources.registered[path] = asset; }
 
+        /// <summary>Makes a GameObject tree a prefab asset under a Resources path: out of the scene, instantiated active.</summary>
+        public static void RegisterPrefab(string path, GameObject prefab)
+        {
+            foreach (Transform t in prefab.GetComponentsInChildren<Transform>(true)) Scene.objects.Remove(t.gameObject);
+            prefab.SetActiveSilently(true);
+            RegisterResource(path, prefab);
+        }
+
         public static void Frame(float deltaTime = 1f / 60f)
         {
             Time.frameCount++;
