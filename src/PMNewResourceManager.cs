@@ -42,8 +42,4 @@ public static class PMNewResourceManager {
     public static void ReleaseResource(string resourceId) {
         loaded.Remove(resourceId);
     }
-
-    public static bool IsLoaded(string resourceId) {
-        return loaded.ContainsKey(resourceId);
-    }
 }

@@ -15,10 +15,6 @@ namespace CyroRex {
         private bool recording;
         private float startTime;
 
-        public bool IsRecording {
-            get { return recording; }
-        }
-
         public void Record() {
             table = new GhostRecordsTable();
             table.vehicleType = Settings.GameSettings.Instance.levelSettings.VehicleType;

@@ -10,7 +10,6 @@ namespace CyroRex {
     public class ServerConnect : MonoBehaviour {
 
         public static event Action<string> FailedWhenConnectingWithServer;
-        public static event Action<string> FileUploaded;
 
         public static void UploadFile( string folder, string fileName, string extension, string mimeType ) {
             ServerConnect connection = new GameObject("ServerConnect").AddComponent<ServerConnect>();
@@ -36,9 +35,6 @@ namespace CyroRex {
                 OnFailed(www.error);
             } else {
                 Debug.Log("Uploaded " + fileName + extension + " to " + url);
-                if(FileUploaded != null) {
-                    FileUploaded(fileName + extension);
-                }
             }
             Destroy(gameObject);
         }

@@ -57,7 +57,7 @@ namespace UnityEngine
         }
     }
 
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
@@ -103,6 +103,5 @@ namespace UnityEngine
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
         public Texture2D texture { get { return Texture2D.FromPng(bytes) ?? new Texture2D(8, 8); } }
         public override bool keepWaiting { get { return !isDone; } }
-        public void Dispose() { }
     }
 }

@@ -5,9 +5,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum EventType { MouseDown = 0, MouseUp = 1, Repaint = 7, Layout = 8 }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum TextAnchor { MiddleLeft = 3, MiddleCenter = 4 }
+    public enum EventType { Repaint = 7 }
 
     public class Event
     {
@@ -26,8 +25,7 @@ namespace UnityEngine
         public GUIStyleState normal = new GUIStyleState();
         public TextAnchor alignment;
         public int fontSize;
-        public FontStyle fontStyle;
-        public float fixedWidth, fixedHeight;
+        public float fixedWidth;
         public bool wordWrap;
 
         public GUIStyle() { }
@@ -37,9 +35,7 @@ namespace UnityEngine
             normal = new GUIStyleState { background = other.normal.background, textColor = other.normal.textColor };
             alignment = other.alignment;
             fontSize = other.fontSize;
-            fontStyle = other.fontStyle;
             fixedWidth = other.fixedWidth;
-            fixedHeight = other.fixedHeight;
             wordWrap = other.wordWrap;
         }
     }
@@ -133,9 +129,7 @@ namespace UnityEngine
         public static bool Button(Rect position, string text, GUIStyle style) { return DoButton(text, position); }
         public static void Box(Rect position, string text) { Record("Box", text, position); }
         public static void Label(Rect position, string text) { Record("Label", text, position); }
-        public static void Label(Rect position, string text, GUIStyle style) { Record("Label", text, position); }
         public static void DrawTexture(Rect position, Texture image) { Record("Texture", image == null ? string.Empty : image.name, position); }
-        public static string TextField(Rect position, string text) { return DoTextField(text, position); }
         public static string TextField(Rect position, string text, GUIStyle style) { return DoTextField(text, position); }
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { return scrollPosition; }
         public static void EndScrollView() { }
@@ -154,7 +148,6 @@ namespace UnityEngine
         public static void EndArea() { }
         public static void BeginVertical(params GUILayoutOption[] options) { }
         public static void BeginVertical(string style, params GUILayoutOption[] options) { }
-        public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { }
         public static void EndVertical() { }
         public static void BeginHorizontal(params GUILayoutOption[] options) { }
         public static void BeginHorizontal(string style, params GUILayoutOption[] options) { }
@@ -164,9 +157,7 @@ namespace UnityEngine
 
         public static void Label(string text, params GUILayoutOption[] options) { GUI.Record("Label", text, null); }
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Record("Label", text, null); }
-        public static bool Button(string text, params GUILayoutOption[] options) { return GUI.DoButton(text, null); }
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.DoButton(text, null); }
-        public static string TextField(string text, params GUILayoutOption[] options) { return GUI.DoTextField(text, null); }
         public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.DoTextField(text, null); }
     }
 }

@@ -31,7 +31,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { if (obj) Scene.DestroyLater(obj, Time.time + t); }
-        public static void DestroyImmediate(Object obj) { if (obj) Scene.DestroyNow(obj); }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
         public static Object Instantiate(Object original) { return Scene.Clone(original, null, null); }
@@ -40,15 +39,12 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
         public static Object FindObjectOfType(Type type) { return Scene.Find(type).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return Scene.Find(typeof(T)).Cast<T>().ToArray(); }
-        public static Object[] FindObjectsOfType(Type type) { return Scene.Find(type).ToArray(); }
     }
 
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
         private bool active = true;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] components)
         {
@@ -149,10 +145,8 @@ namespace UnityEngine
         public Transform transform { get { return gameObject.transform; } }
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(false); }
         public void SendMessage(string methodName, object value) { gameObject.SendMessage(methodName, value); }
     }
 
@@ -189,11 +183,8 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) { Scene.coroutines.RemoveAll(c => c.routine == routine); }
         public void StopCoroutine(string methodName) { Scene.coroutines.RemoveAll(c => c.owner == this && c.methodName == methodName); }
         public void StopCoroutine(Coroutine routine) { Scene.coroutines.Remove(routine); }
-        public void StopAllCoroutines() { Scene.coroutines.RemoveAll(c => c.owner == this); }
 
         public void Invoke(string methodName, float time) { Scene.invokes.Add(new Scene.PendingInvoke { owner = this, method = methodName, at = Time.time + time }); }
-        public void CancelInvoke(string methodName) { Scene.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-        public bool IsInvoking(string methodName) { return Scene.invokes.Any(i => i.owner == this && i.method == methodName); }
     }
 
     public class ScriptableObject : Object
@@ -211,6 +202,5 @@ namespace UnityEngine
 
     public sealed class ExecuteInEditMode : Attribute { }
     public sealed class HideInInspector : Attribute { }
-    public sealed class SerializeField : Attribute { }
-    public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
+    public sealed class SpaceAttribute : Attribute { }
 }

@@ -16,7 +16,7 @@ namespace UnityEngine
         public static int frameCount { get; internal set; }
     }
 
-    public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
+    public enum ScreenOrientation { Unknown = 0, Portrait = 1, LandscapeLeft = 3 }
 
     public static class Screen
     {
@@ -44,7 +44,7 @@ namespace UnityEngine
         public static Touch GetTouch(int index) { return touches[index]; }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
 
     public static class Application
     {
@@ -67,8 +67,6 @@ namespace UnityEngine
         public static void Save() { }
         public static int GetInt(string key, int defaultValue = 0) { return values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
         public static void SetInt(string key, int value) { values[key] = value; }
-        public static float GetFloat(string key, float defaultValue = 0) { return values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
-        public static void SetFloat(string key, float value) { values[key] = value; }
         public static string GetString(string key, string defaultValue = "") { return values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
         public static void SetString(string key, string value) { values[key] = value; }
     }
@@ -86,11 +84,8 @@ namespace UnityEngine
         }
 
         public static void Log(object message) { Write(string.Empty, message); }
-        public static void Log(object message, Object context) { Write(string.Empty, message); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
-        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
         public static void LogError(object message) { Write("Error: ", message); }
-        public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogException(Exception e) { Write("Exception: ", e); }
     }
 
@@ -127,8 +122,6 @@ namespace UnityEngine
         private static int BigEndian(byte[] d, int i) { return (d[i] << 24) | (d[i + 1] << 16) | (d[i + 2] << 8) | d[i + 3]; }
 
         public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
-        public void SetPixel(int x, int y, Color color) { if (pixels == null) pixels = new Color[width * height]; pixels[y * width + x] = color; }
-        public Color GetPixel(int x, int y) { return pixels == null ? Color.clear : pixels[y * width + x]; }
         public void Apply() { }
     }
 
@@ -149,8 +142,6 @@ namespace UnityEngine
             if (asset != null) asset.name = Path.GetFileName(path);
             return asset;
         }
-
-        public static T Load<T>(string path) where T : Object { return Load(path) as T; }
     }
 
     public static class QualitySettings

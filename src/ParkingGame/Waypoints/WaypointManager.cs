@@ -28,10 +28,6 @@ namespace ParkingGame.Waypoints {
         private HashSet<Transform> visited = new HashSet<Transform>();
         private bool allVisited;
 
-        public int VisitedCount {
-            get { return visited.Count; }
-        }
-
         void Awake() {
             instance = this;
         }
