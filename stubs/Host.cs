@@ -19,6 +19,7 @@ namespace UnityHost
             SetScreen(1280, 720, ScreenOrientation.LandscapeLeft);
             SetPlatform(RuntimePlatform.Android);
             Application.isEditor = false;
+            if (Application.persistentDataPath != null && Directory.Exists(Application.persistentDataPath)) Directory.Delete(Application.persistentDataPath, true);
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "unity-host", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Application.persistentDataPath);
             PlayerPrefs.DeleteAll();

@@ -1,6 +1,7 @@
 // Stand-in for Unity's yield instructions and the WWW downloader. WWW fetches over HTTP (GET, or POST with
 // a WWWForm) or file://; the UNITY_WWW_REDIRECT setting (e.g. http://127.0.0.1:8123) replaces the scheme and
-// host of every http(s) URL so that the hosts the code names are served from this machine.
+// host of every http(s) URL so that the hosts the code names are served from this machine. The request runs
+// when the WWW is created (isDone at once); a coroutine that yields it resumes on the next frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
