@@ -25,10 +25,8 @@ namespace UnityHost
 
         public static EtceteraDialog Dialog { get { return EtceteraAndroid.lastDialog; } }
         public static void ClickDialogButton(string button) { EtceteraAndroid.lastDialog = null; EtceteraAndroidManager.AlertButtonClicked(button); }
-        public static void CancelDialog() { EtceteraAndroid.lastDialog = null; EtceteraAndroidManager.AlertCancelled(); }
         public static void FinishPrompt(string text) { EtceteraAndroid.lastDialog = null; EtceteraAndroidManager.PromptFinished(text); }
         public static void FinishPrompt(string text1, string text2) { EtceteraAndroid.lastDialog = null; EtceteraAndroidManager.PromptFinished(text1, text2); }
-        public static void CancelPrompt() { EtceteraAndroid.lastDialog = null; EtceteraAndroidManager.PromptCancelled(); }
         public static void SetSmsAvailable(bool available) { EtceteraAndroid.smsAvailable = available; }
 
         public static void SetAdsCanFill(bool canFill) { AppLovin.canFill = canFill; }

@@ -140,7 +140,6 @@ namespace UnityHost
 
         public static IList<string> OpenedUrls { get { return Application.openedUrls; } }
         public static bool QuitRequested { get { return Application.quitRequested; } }
-        public static IList<string> Logs { get { return UnityEngine.Debug.logs; } }
         public static bool Logged(string part) { return UnityEngine.Debug.logs.Any(l => l.Contains(part)); }
     }
 }

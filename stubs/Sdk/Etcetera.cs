@@ -61,8 +61,6 @@ public static class EtceteraAndroidManager
     }
 
     internal static void AlertButtonClicked(string button) { if (alertButtonClickedEvent != null) alertButtonClickedEvent(button); }
-    internal static void AlertCancelled() { if (alertCancelledEvent != null) alertCancelledEvent(); }
     internal static void PromptFinished(string text) { if (promptFinishedWithTextEvent != null) promptFinishedWithTextEvent(text); }
     internal static void PromptFinished(string text1, string text2) { if (twoFieldPromptFinishedWithTextEvent != null) twoFieldPromptFinishedWithTextEvent(text1, text2); }
-    internal static void PromptCancelled() { if (promptCancelledEvent != null) promptCancelledEvent(); }
 }
