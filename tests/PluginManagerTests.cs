@@ -256,27 +256,35 @@ namespace Tests
             Serve("Tags/spring_video", "<div>video</div>");
             int touchesEnabled = 0, reward = 0;
             PluginManager.EnableAllTouchesEvent += () => touchesEnabled++;
-            PluginManager.VideoWatchedWithSuccessEvent += points => reward = points;
+            PluginManager.VideoWatchedWithSuccessEvent += points => reward += points;
 
             StartPluginManager(RuntimePlatform.IPhonePlayer, "<PM_WK_TAG_FILE>spring</PM_WK_TAG_FILE>");
             Host.Frames(2);
             Assert.Equal("<div>inter</div>", File.ReadAllText(XmlLoader.GetXmlDirectoryPath() + "/default_wk_inter_tag"));
 
             IOSPMWKTagsProvider tags = Provider<IOSPMWKTagsProvider>();
-            string cached = null;
-            tags.InterstitialCachedSuccessfulEvent += tag => cached = tag;
-            tags.CacheInterstitial("menu");
-            Assert.Equal("MZ", cached);
-            Assert.True(tags.IsInterstitialCached());
-            tags.ShowAd("menu");
-            Assert.Equal("interstitial MZ", PMActivityTracker.LastAdDisplayed);
-            Assert.Equal(1, touchesEnabled);
+            int cached = 0;
+            tags.InterstitialCachedSuccessfulEvent += tag => cached++;
+            for (int i = 1; i <= 2; i++)
+            {
+                tags.CacheInterstitial("menu");
+                Assert.False(tags.IsInterstitialCached());
+                Host.Frame();
+                Assert.Equal(i, cached);
+                Assert.True(tags.IsInterstitialCached());
+                tags.ShowAd("menu");
+                Host.Frame();
+                Assert.Equal("interstitial MZ", PMActivityTracker.LastAdDisplayed);
+                Assert.Equal(i, touchesEnabled);
 
-            tags.CacheVideo("shop");
-            Assert.True(tags.IsVideoAvailable());
-            tags.ShowVideoForCoin("shop");
-            Assert.Equal(1, reward);
-            Assert.Equal(new[] { "default_wk_inter_tag", "default_wk_video_tag" }, Device.ShownTags);
+                tags.CacheVideo("shop");
+                Host.Frame();
+                Assert.True(tags.IsVideoAvailable());
+                tags.ShowVideoForCoin("shop");
+                Host.Frame();
+                Assert.Equal(i, reward);
+            }
+            Assert.Equal(new[] { "default_wk_inter_tag", "default_wk_video_tag", "default_wk_inter_tag", "default_wk_video_tag" }, Device.ShownTags);
         }
 
         [Fact]

@@ -12,22 +12,25 @@ public static class PMWKTagsBinding
     internal static readonly Dictionary<string, string> readyTags = new Dictionary<string, string>();
     internal static readonly List<string> shownTags = new List<string>();
 
-    private static void Report(string message, string placement)
+    // The native player answers on a later frame, after the call has returned.
+    private static void Report(string message, string placement, Action before = null)
     {
-        GameObject manager = GameObject.Find("PMWKTagsManager");
-        if (manager != null) manager.SendMessage(message, placement);
+        Scene.nativeMessages.Add(() =>
+        {
+            if (before != null) before();
+            GameObject manager = GameObject.Find("PMWKTagsManager");
+            if (manager != null) manager.SendMessage(message, placement);
+        });
     }
 
     public static void LoadTag(string placement, string tag)
     {
         if (string.IsNullOrEmpty(tag))
         {
-            readyTags.Remove(placement);
-            Report("TagLoadFail", placement);
+            Report("TagLoadFail", placement, () => readyTags.Remove(placement));
             return;
         }
-        readyTags[placement] = tag;
-        Report("TagLoadSuccess", placement);
+        Report("TagLoadSuccess", placement, () => readyTags[placement] = tag);
     }
 
     public static bool IsTagReady(string placement) { return readyTags.ContainsKey(placement); }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's player loop: the scene's objects, messages (Awake, OnEnable, Start,
-// Update, OnGUI, OnDisable, OnDestroy), coroutines, Invoke and deferred Destroy. Driven by UnityHost.Host.
+// Update, OnGUI, OnDisable, OnDestroy), coroutines, Invoke, deferred Destroy and native plug-ins' messages
+// (UnitySendMessage: delivered on the next frame). Driven by UnityHost.Host.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,10 +17,11 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
         private static readonly List<KeyValuePair<Object, float>> toDestroy = new List<KeyValuePair<Object, float>>();
+        internal static readonly List<Action> nativeMessages = new List<Action>();
 
         internal static void Clear()
         {
-            objects.Clear(); coroutines.Clear(); invokes.Clear(); toDestroy.Clear();
+            objects.Clear(); coroutines.Clear(); invokes.Clear(); toDestroy.Clear(); nativeMessages.Clear();
         }
 
         internal static IEnumerable<Behaviour> Behaviours(GameObject root)
@@ -252,6 +254,9 @@ namespace UnityEngine
 
         internal static void Frame()
         {
+            List<Action> messages = nativeMessages.ToList();
+            nativeMessages.Clear();
+            foreach (Action message in messages) message();
             foreach (Behaviour b in Live().Where(b => !b.started).ToList())
             {
                 if (!b.isActiveAndEnabled || b.started) continue;
