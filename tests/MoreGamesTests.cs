@@ -107,6 +107,19 @@ namespace Tests
         }
 
         [Fact]
+        public void OnIOS_BannerAndIconClicksOpenTheAppStorePageOfTheNumericId()
+        {
+            Host.SetPlatform(RuntimePlatform.IPhonePlayer);
+            ValvitixMoreGamesWindowManager window = OpenWindow();
+            Host.RunFor(1f);
+
+            Host.ClickUI(banner.gameObject);
+            Host.ClickUI(window.ShownIcons[1].gameObject);
+
+            Assert.Equal(new[] { "itms-apps://itunes.apple.com/app/id1001", "itms-apps://itunes.apple.com/app/id1002" }, Host.OpenedUrls);
+        }
+
+        [Fact]
         public void Icon_WhoseImageFailsToLoad_LeavesTheWindow()
         {
             ValvitixMoreGamesWindowManager window = OpenWindow();

@@ -69,7 +69,7 @@ namespace BRANODEX.MoreGames {
             doc.LoadXml(list.text);
             foreach (XmlElement node in doc.DocumentElement.ChildNodes) {
                 PMMGAppInfo app = new PMMGAppInfo();
-                app.appId = node.GetAttribute("appId");
+                app.appId = node.GetAttribute(Application.platform == RuntimePlatform.IPhonePlayer ? "appStoreId" : "appId");
                 app.title = node.GetAttribute("title");
                 app.iconInResources = node.GetAttribute("iconInResources");
                 float.TryParse(node.GetAttribute("rating"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out app.rating);
