@@ -1,5 +1,5 @@
 // The device's side of the native stand-ins, for the host (tests and the example): installed apps,
-// purchases, answers to native dialogs, the player's actions on an ad, push deliveries and ad no-fill.
+// apps launched, purchases, answers to native dialogs, the player's actions on an ad, push deliveries and ad no-fill.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -16,10 +16,12 @@ namespace UnityHost
             PMWKTagsBinding.readyTags.Clear();
             PMWKTagsBinding.shownTags.Clear();
             InstalledApps.apps.Clear();
+            AndroidUtilitiesManager.launchedApps.Clear();
             AndroidBilling.owned.Clear();
         }
 
         public static void SetInstalledApps(params string[] appIds) { InstalledApps.apps.Clear(); InstalledApps.apps.UnionWith(appIds); }
+        public static IList<string> LaunchedApps { get { return AndroidUtilitiesManager.launchedApps; } }
         public static void AddPurchase(string sku) { AndroidBilling.owned.Add(sku); }
         public static IList<string> OwnedProducts { get { return AndroidBilling.owned; } }
 

@@ -82,7 +82,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J16_IconsShowTitleFrameStarsAndTexture_ClickOpensTheStore()
+        public void J16_IconsShowTitleFrameStarsAndTexture_ClickOpensTheStoreOrTheInstalledApp()
         {
             Device.SetInstalledApps("com.valvitix.trucks");
             ValvitixMoreGamesWindowManager window = OpenWindow();
@@ -104,6 +104,7 @@ namespace Tests
             Assert.StartsWith("market://details?id=com.valvitix.boats&", Host.OpenedUrls.Last());
             Host.ClickUI(trucks.gameObject);
             Assert.Single(Host.OpenedUrls);
+            Assert.Equal(new[] { "com.valvitix.trucks" }, Device.LaunchedApps);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 // Stand-ins for native iOS/Android plug-ins and device services that src/ calls:
 // PMWKTagsBinding (native web-view tag player), PushNotificationsIOS (Pushwoosh push plug-in),
-// InstalledApps (the device's installed apps), AndroidBilling (Google Play billing: answers unpaid, owning
+// InstalledApps (the device's installed apps), AndroidUtilitiesManager (native Android utilities: opens an
+// installed app), AndroidBilling (Google Play billing: answers unpaid, owning
 // nothing unless a test's own call adds a purchase) and exSpriteFont (ex2D's text sprite component).
 // Their device-side actions come from the host through UnityHost.Device.
 using System;
@@ -70,6 +71,14 @@ public static class InstalledApps
 {
     internal static readonly HashSet<string> apps = new HashSet<string>();
     public static bool IsInstalled(string appId) { return apps.Contains(appId); }
+}
+
+public class AndroidUtilitiesManager
+{
+    internal static readonly List<string> launchedApps = new List<string>();
+    public static readonly AndroidUtilitiesManager Instance = new AndroidUtilitiesManager();
+
+    public void OpenApp(string appId) { if (InstalledApps.IsInstalled(appId)) launchedApps.Add(appId); }
 }
 
 public static class AndroidBilling
