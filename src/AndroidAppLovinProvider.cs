@@ -93,7 +93,7 @@ public class AndroidAppLovinProvider : MonoBehaviour, IProvider, IAdsProvider, I
         }
 
         if (evt == "LOADINTERFAILED") {
-            AdDidFail(evt);
+            InterstitialFailedToLoad(evt);
         }
 
         if (evt == "DISPLAYEDINTER") {

@@ -49,6 +49,12 @@ public class AndroidEtceteraProvider : MonoBehaviour {
         }
     }
 
+    public void OnPopupCancelled() {
+        if (PopupCancelledEvent != null) {
+            PopupCancelledEvent();
+        }
+    }
+
     public void OnPomptCancelled() {
         if (PromptCancelledEvent != null) {
             PromptCancelledEvent();
@@ -70,7 +76,7 @@ public class AndroidEtceteraProvider : MonoBehaviour {
         EtceteraAndroidManager.promptFinishedWithTextEvent += OnPomptFinished;
         EtceteraAndroidManager.twoFieldPromptFinishedWithTextEvent += OnPomptFinished;
         EtceteraAndroidManager.promptCancelledEvent += OnPomptCancelled;
-        EtceteraAndroidManager.alertCancelledEvent += OnPomptCancelled;
+        EtceteraAndroidManager.alertCancelledEvent += OnPopupCancelled;
 
         EtceteraAndroid.initTTS();
 
@@ -112,7 +118,7 @@ public class AndroidEtceteraProvider : MonoBehaviour {
             Debug.Log("[PM] Try To Show UpdatePopup");
             OnFalseBackFromBackground();
             PlayerPrefs.SetInt("updatePopupCounter", 1);
-            EtceteraAndroid.showAlertPrompt("What's new in " + actualVersion, string.Empty, string.Empty, updateDescription, "Wait", "Update Now");
+            EtceteraAndroid.showAlert("What's new in " + actualVersion, updateDescription, "Wait", "Update Now");
         }
     }
 

@@ -72,7 +72,7 @@ public class AndroidEverbadgeProvider : MonoBehaviour, IProvider, IAdsProvider {
         if (PMLogger.DEBUG) {
             PMLogger.Log("EVERBADGE");
         }
-        Invoke("OnEndOfAd", 0.2f);
+        Invoke("OnEndOfMoreGames", 0.2f);
         return true;
     }
 

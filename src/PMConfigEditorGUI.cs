@@ -630,10 +630,11 @@ public class PMConfigEditorGUI : MonoBehaviour
     //loads xml content from a file
     void LoadConfigFromFile()
     {
-        configDict.Clear();
-        doc = configDownloader.LoadConfigFromFile(fileName);
-        if (doc != null)
+        XmlDocument loadedDoc = configDownloader.LoadConfigFromFile(fileName);
+        if (loadedDoc != null)
         {
+            configDict.Clear();
+            doc = loadedDoc;
             root = doc.DocumentElement;
             XmlNodeList configList = root.ChildNodes;
             foreach (XmlNode node in configList)
@@ -661,6 +662,12 @@ public class PMConfigEditorGUI : MonoBehaviour
             if (char.IsNumber(keys[i][0]))
             {
                 if(PMLogger.DEBUG) PMLogger.Log("The key " + keys[i] + " starts with a number, which is not allowed.", this);
+                return false;
+            }
+
+            if (XmlConvert.EncodeLocalName(keys[i]) != keys[i])
+            {
+                if(PMLogger.DEBUG) PMLogger.Log("The key " + keys[i] + " is not a valid XML name.", this);
                 return false;
             }
         }

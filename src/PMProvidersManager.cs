@@ -127,6 +127,7 @@ public class PMProvidersManager : MonoBehaviour {
         provider.FalseBackFromBackgroundEvent += PluginManager.OnFalseBackFromBackground;
         if (provider is IAdsProvider) {
             (provider as IAdsProvider).EndOfAdEvent += PluginManager.OnEnableAllTouches;
+            (provider as IAdsProvider).EndOfMoreGamesEvent += PluginManager.OnEnableAllTouches;
         }
         if (provider is IVideoAds) {
             IVideoAds video = provider as IVideoAds;

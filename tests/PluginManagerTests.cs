@@ -138,14 +138,20 @@ namespace Tests
         {
             StartPluginManager(RuntimePlatform.Android, string.Empty);
             AndroidAppLovinProvider al = Provider<AndroidAppLovinProvider>();
-            int failed = 0, bannerNotShown = 0, reward = 0;
+            int failed = 0, bannerNotShown = 0, reward = 0, interstitialFailed = 0;
             PluginManager.FailWhileWathchingVideoEvent += () => failed++;
             PluginManager.VideoWatchedWithSuccessEvent += points => reward = points;
             al.BannerIsNotShownEvent += () => bannerNotShown++;
+            al.InterstitialCachedFailEvent += tag => interstitialFailed++;
+            al.ShowBanner(BannerPosition.bottom_center);
             Device.SetAdsCanFill(false);
 
             Assert.False(al.ShowAd("menu"));
             Assert.False(al.IsInterstitialCached());
+            Assert.Equal(1, interstitialFailed);
+            Assert.True(al.IsBannerShowed);
+            Assert.Equal(0, bannerNotShown);
+            al.HideBanner();
             al.ShowBanner(BannerPosition.bottom_center);
             Assert.Equal(1, bannerNotShown);
             Assert.False(al.IsBannerShowed);
@@ -167,8 +173,9 @@ namespace Tests
         public void J3_Everbadge_OpensMoreGamesPage_AndEndsTheAdLater()
         {
             StartPluginManager(RuntimePlatform.Android, string.Empty);
-            int touchesEnabled = 0;
+            int touchesEnabled = 0, endOfMoreGames = 0;
             PluginManager.EnableAllTouchesEvent += () => touchesEnabled++;
+            Provider<AndroidEverbadgeProvider>().EndOfMoreGamesEvent += () => endOfMoreGames++;
 
             Assert.True(Provider<AndroidEverbadgeProvider>().ShowMoreGames("menu"));
 
@@ -178,6 +185,7 @@ namespace Tests
             Assert.Equal(0, touchesEnabled);
             Host.RunFor(0.1f);
             Assert.Equal(1, touchesEnabled);
+            Assert.Equal(1, endOfMoreGames);
         }
 
         [Fact]
@@ -226,6 +234,8 @@ namespace Tests
 
             etcetera.ShowUpdatePopup("2.1", "New cars");
             Assert.Equal("What's new in 2.1", Device.Dialog.title);
+            Assert.Equal("alert", Device.Dialog.kind);
+            Assert.Equal("New cars", Device.Dialog.message);
             Device.ClickDialogButton("Update Now");
             Assert.Equal("market://details?id=com.valvitix.parkingdriver", Host.OpenedUrls.Last());
             Assert.Equal(1, finished);
@@ -359,6 +369,27 @@ namespace Tests
 
             popup.ShowPopup("9999", "Unknown", "No icon", new[] { "OK" });
             Assert.Equal("Unknown", Device.Dialog.title);
+        }
+
+        [Fact]
+        public void PopupsWithIconOrImage_BelowIOS7_AreShownAsThePMPopup()
+        {
+            ServeAppLookups();
+            Host.SetOperatingSystem("iPhone OS 6.1");
+            StartPluginManager(RuntimePlatform.IPhonePlayer, "<PROMPT_POPUP_ICONS_ON>TRUE</PROMPT_POPUP_ICONS_ON>");
+            Host.Frames(4);
+            List<string> clicks = new List<string>();
+            Provider<IOSPopupWithImg>().ClickButtonEvent += clicks.Add;
+
+            Provider<IOSPopupWithIcon>().ShowPopup("1001", "Trucks", "Try our truck game", new[] { "Get it", "No" });
+            Host.Frame();
+            Assert.Equal("Trucks", Device.Dialog.title);
+
+            Provider<IOSPopupWithImg>().ShowPopup("https://cdn.example/icons/1001.png", "Sale", "50% off", new[] { "Buy", "Close" });
+            Host.Frame();
+            Assert.Equal("Sale", Device.Dialog.title);
+            Device.ClickDialogButton("Buy");
+            Assert.Equal(new[] { "Buy" }, clicks);
         }
 
         [Fact]

@@ -224,6 +224,8 @@ namespace Tests
         public void ConfigEditor_SavesAndLoadsTheConfigFile()
         {
             ShownTesterGUI();
+            Host.Click("Load from file");
+            Assert.True(Host.IsDrawn("12"));
             Host.Type("12", "20");
             Host.Click("Save to file");
             Assert.Contains("<LEVELS type=\"Standard\">20</LEVELS>", File.ReadAllText(XmlLoader.GetXmlDirectoryPath() + "/parking_driver.xml"));
@@ -338,6 +340,9 @@ namespace Tests
 
             Host.Click("Cache AD");
             Host.RunFor(2.1f);
+            Host.Click("Cache VIDEO");
+            Host.RunFor(2.1f);
+            Assert.True(Host.IsDrawn("Show VIDEO"));
             Assert.True(Host.Click("Show AD"));
             Host.Frame();
             Assert.False(Host.IsDrawn("PROVIDER"));
@@ -353,8 +358,6 @@ namespace Tests
 
             int reward = 0;
             PluginManager.VideoWatchedWithSuccessEvent += points => reward = points;
-            Host.Click("Cache VIDEO");
-            Host.RunFor(2.1f);
             Host.Click("Show VIDEO");
             Host.Frame();
             Assert.False(Host.IsDrawn("PROVIDER"));

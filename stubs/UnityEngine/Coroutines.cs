@@ -58,7 +58,7 @@ namespace UnityEngine
         }
     }
 
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
@@ -104,5 +104,6 @@ namespace UnityEngine
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
         public Texture2D texture { get { return Texture2D.FromPng(bytes) ?? new Texture2D(8, 8); } }
         public override bool keepWaiting { get { return !isDone; } }
+        public void Dispose() { bytes = new byte[0]; }
     }
 }
