@@ -67,6 +67,14 @@ namespace Tests
             RestartGame();
             PlayRecordedLevel(GameResult.Lose, 0);
             Assert.True(File.Exists(GhostFile));
+            File.Delete(GhostFile);
+
+            RestartGame();
+            Level unrecorded = Level.Load();
+            unrecorded.ghosts.saveOnGameFinish = true;
+            Host.RunUntil(() => unrecorded.gameManager.IsStarted);
+            unrecorded.gameManager.FinishGame(GameResult.Lose);
+            Assert.False(File.Exists(GhostFile));
         }
 
         [Fact]

@@ -72,11 +72,14 @@ namespace Tests
 
             Host.ClickUI(level.viewButton.gameObject);
             Assert.Equal(CameraType.TopDown, CameraSettingsManager.Instance.CurrentType);
+            Host.Frame();
+            Assert.Equal(new Vector3(0, -1, 0), level.camera.transform.forward);
             Host.ClickUI(level.viewButton.gameObject);
             Assert.Equal(CameraType.Relative, CameraSettingsManager.Instance.CurrentType);
             Assert.Equal(RelativeCameraPosition.Front, CameraSettingsManager.Instance.CurrentPosition);
             Host.Frame();
             Assert.Equal(new Vector3(0, 2.5f, 6), level.camera.transform.position);
+            Assert.Equal(new Vector3(0, -2.5f, -6) / 6.5f, level.camera.transform.forward);
             Host.ClickUI(level.viewButton.gameObject);
             Assert.Equal(RelativeCameraPosition.Behind, CameraSettingsManager.Instance.CurrentPosition);
             Assert.Equal(new[] { CameraType.TopDown, CameraType.Relative, CameraType.Relative }, toggled);
@@ -106,7 +109,8 @@ namespace Tests
         {
             Level level = Level.Load();
             int finished = 0, restarted = 0;
-            level.gameManager.GameFinished += () => finished++;
+            float bestWhenFinished = 0;
+            level.gameManager.GameFinished += () => { finished++; bestWhenFinished = level.gameManager.CurrentScoreData.TimeBest; };
             level.gameManager.GameRestart += () => restarted++;
 
             Host.RunFor(4.5f);
@@ -115,6 +119,7 @@ namespace Tests
             level.gameManager.FinishGame(GameResult.Win);
             float best = level.gameManager.CurrentScoreData.TimeBest;
             Assert.InRange(best, 12.3f, 12.6f);
+            Assert.Equal(best, bestWhenFinished);
             Assert.False(level.car.CanDrive);
 
             level.gameManager.RestartGame();

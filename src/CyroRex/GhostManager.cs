@@ -78,6 +78,7 @@ namespace CyroRex {
         }
 
         void OnDestroy( ) {
+            ServerConnect.FailedWhenConnectingWithServer -= HandleFailedWhenConnectingWithServer;
             if(GameManager.Instance) {
                 GameManager.Instance.GameStarted -= HandleGameStarted;
                 GameManager.Instance.GameFinished -= HandleGameFinished;
@@ -132,7 +133,7 @@ namespace CyroRex {
 
         private void HandleGameFinished( ) {
 
-            if(saveOnGameFinish) {
+            if(saveOnGameFinish && currentGhostRecorder) {
                 ParkingGame.Scoring.LevelScoreData levelData = GameManager.Instance.CurrentScoreData;
                 if(GameManager.Instance.GameResult == ParkingGame.Scoring.GameResult.Win) {
                     if(levelData.TimeBest >= GameManager.Instance.ElapsedTime + GameManager.Instance.PenaltyTime || levelData.TimeBest <= 0) {
@@ -193,6 +194,7 @@ namespace CyroRex {
             File.WriteAllBytes(docsPath + filename + fileExtension, dataToSave);
 
             if(saveOnServer) {
+                ServerConnect.FailedWhenConnectingWithServer -= HandleFailedWhenConnectingWithServer;
                 ServerConnect.FailedWhenConnectingWithServer += HandleFailedWhenConnectingWithServer;
                 ServerConnect.UploadFile(docsPath, filename, fileExtension, "application/bin");
             }

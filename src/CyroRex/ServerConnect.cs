@@ -36,6 +36,7 @@ namespace CyroRex {
             } else {
                 Debug.Log("Uploaded " + fileName + extension + " to " + url);
             }
+            www.Dispose();
             Destroy(gameObject);
         }
 

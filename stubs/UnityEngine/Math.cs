@@ -73,6 +73,34 @@ namespace UnityEngine
 
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
+        // The rotation whose z axis points along forward and whose y axis lies in the plane of forward and upwards.
+        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
+        {
+            Func<Vector3, Vector3, Vector3> cross = (a, b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
+            Vector3 z = forward / forward.magnitude;
+            Vector3 x = cross(upwards, z);
+            x = x / x.magnitude;
+            Vector3 y = cross(z, x);
+            float trace = x.x + y.y + z.z;
+            if (trace > 0)
+            {
+                float s = (float)Math.Sqrt(trace + 1) * 2;
+                return new Quaternion((y.z - z.y) / s, (z.x - x.z) / s, (x.y - y.x) / s, s / 4);
+            }
+            if (x.x > y.y && x.x > z.z)
+            {
+                float s = (float)Math.Sqrt(1 + x.x - y.y - z.z) * 2;
+                return new Quaternion(s / 4, (y.x + x.y) / s, (z.x + x.z) / s, (y.z - z.y) / s);
+            }
+            if (y.y > z.z)
+            {
+                float s = (float)Math.Sqrt(1 + y.y - x.x - z.z) * 2;
+                return new Quaternion((y.x + x.y) / s, s / 4, (z.y + y.z) / s, (z.x - x.z) / s);
+            }
+            float t = (float)Math.Sqrt(1 + z.z - x.x - y.y) * 2;
+            return new Quaternion((z.x + x.z) / t, (z.y + y.z) / t, t / 4, (x.y - y.x) / t);
+        }
+
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
         {
             t = Mathf.Clamp01(t);

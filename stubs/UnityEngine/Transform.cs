@@ -54,6 +54,10 @@ namespace UnityEngine
             set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
         }
 
+        public Vector3 forward { get { return rotation * new Vector3(0, 0, 1); } }
+        public Vector3 up { get { return rotation * new Vector3(0, 1, 0); } }
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp) { rotation = Quaternion.LookRotation(worldPosition - position, worldUp); }
+
         internal void CopyLocal(Transform other)
         {
             localPosition = other.localPosition;

@@ -7,7 +7,7 @@ namespace ParkingGame.Cameras {
     public enum RelativeCameraPosition { Behind, Front, Left, Right }
 
     /// <summary>
-    /// Keeps the camera type and relative position and places the main camera around the vehicle.
+    /// Keeps the camera type and relative position, places the main camera around the vehicle and turns it to the vehicle.
     /// </summary>
     public class CameraSettingsManager : MonoBehaviour {
 
@@ -66,6 +66,11 @@ namespace ParkingGame.Cameras {
             }
             Transform vehicle = GameManager.Instance.Vehicle.transform;
             camera.transform.position = vehicle.position + vehicle.rotation * GetOffset();
+            if(CurrentType == CameraType.Cockpit) {
+                camera.transform.rotation = vehicle.rotation;
+            } else {
+                camera.transform.LookAt(vehicle.position, CurrentType == CameraType.TopDown ? vehicle.forward : vehicle.up);
+            }
         }
     }
 }

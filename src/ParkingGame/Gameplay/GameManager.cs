@@ -97,16 +97,16 @@ namespace ParkingGame.Gameplay {
                 Vehicle.CanDrive = false;
             }
 
+            float time = finishedTime + PenaltyTime;
+            if(result == GameResult.Win && (CurrentScoreData.TimeBest <= 0 || time < CurrentScoreData.TimeBest)) {
+                CurrentScoreData.TimeBest = time;
+            }
+
             if(GameFinished != null) {
                 GameFinished();
             }
             if(EndGameAnimation != null) {
                 EndGameAnimation.Play();
-            }
-
-            float time = finishedTime + PenaltyTime;
-            if(result == GameResult.Win && (CurrentScoreData.TimeBest <= 0 || time < CurrentScoreData.TimeBest)) {
-                CurrentScoreData.TimeBest = time;
             }
         }
 

@@ -27,6 +27,11 @@ namespace ParkingGame.Traffic_v2{
             {                
                 Gameplay.GameManager.Instance.LevelLoaded -= OnLevelLoaded;
             }
+
+            if (WaypointManager.Instance != null)
+            {
+                WaypointManager.Instance.allWaypointsVisited -= OnWaypointsFinish;
+            }
         }
 
         private void OnLevelLoaded()
