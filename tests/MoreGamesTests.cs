@@ -82,6 +82,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Banner_Collapses_WhenTheFirstBannerFailsToLoad()
+        {
+            Host.RegisterResource("MoreGames/MoreGamesApps", new TextAsset(System.Text.Encoding.UTF8.GetBytes(
+                "<apps><banner appId=\"com.valvitix.planes\" title=\"Plane Parking\" iconInResources=\"MoreGames/Banners/planes\" /></apps>")));
+            OpenWindow();
+            Host.RunFor(1f);
+
+            Assert.False(banner.transform.parent.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void J16_IconsShowTitleFrameStarsAndTexture_ClickOpensTheStoreOrTheInstalledApp()
         {
             Device.SetInstalledApps("com.valvitix.trucks");

@@ -40,6 +40,7 @@ namespace BRANODEX.MoreGames {
                     GameObject iconObject = Instantiate(iconTemplate.gameObject);
                     iconObject.transform.SetParent(iconsParent, false);
                     iconObject.SetActive(true);
+                    shownIcons.Add(iconObject.GetComponent<AppIcon>());
                     iconObject.GetComponent<AppIcon>().SetAndLoad(app);
                 }
             }
