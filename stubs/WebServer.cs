@@ -50,8 +50,11 @@ namespace UnityHost
             {
                 if (context.Request.HttpMethod == "POST")
                 {
+                    // The whole body is read before the answer, so that a failed store still answers 500.
+                    MemoryStream body = new MemoryStream();
+                    context.Request.InputStream.CopyTo(body);
                     Directory.CreateDirectory(Path.GetDirectoryName(path));
-                    using (FileStream file = File.Create(path)) context.Request.InputStream.CopyTo(file);
+                    File.WriteAllBytes(path, body.ToArray());
                 }
                 else if (File.Exists(path))
                 {
