@@ -85,7 +85,7 @@ public class PMConfigEditorGUI : MonoBehaviour
     // stores data
     private string key;
     private string value;
-    private string customConfigUrlText = "Custom config url";
+    private string customConfigUrlText = customConfigUrlDefault;
     private string fileName = string.Empty;
     private string editedKey = "new_key";
     private string editedValue = "new_value";
