@@ -43,9 +43,9 @@ public class AndroidEtceteraProvider : MonoBehaviour {
         }
     }
 
-    public void OnPomptFinished(string text1, string test2) {
+    public void OnPomptFinished(string text1, string text2) {
         if (PromptWithTwoFieldFinishedEvent != null) {
-            PromptWithTwoFieldFinishedEvent(text1, test2);
+            PromptWithTwoFieldFinishedEvent(text1, text2);
         }
     }
 
