@@ -12,7 +12,7 @@ namespace Tests
         private static T Provider<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
         [Fact]
-        public void J1_Start_ReadsSettingsAndConfig_CreatesPlatformProviders_RaisesReady_AndRefreshesConfig()
+        public void Start_ReadsSettingsAndConfig_CreatesPlatformProviders_RaisesReady_AndRefreshesConfig()
         {
             int ready = 0, changed = 0;
             PluginManager.PluginManagerIsReadyEvent += () => ready++;
@@ -88,7 +88,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J2_AppLovin_InterstitialBannerAndRewardedVideo()
+        public void AppLovin_InterstitialBannerAndRewardedVideo()
         {
             StartPluginManager(RuntimePlatform.Android, "<AL_POINTS_FOR_VIDEO>25</AL_POINTS_FOR_VIDEO>");
             AndroidAppLovinProvider al = Provider<AndroidAppLovinProvider>();
@@ -170,7 +170,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J3_Everbadge_OpensMoreGamesPage_AndEndsTheAdLater()
+        public void Everbadge_OpensMoreGamesPage_AndEndsTheAdLater()
         {
             StartPluginManager(RuntimePlatform.Android, string.Empty);
             int touchesEnabled = 0, endOfMoreGames = 0;
@@ -189,7 +189,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J4_Etcetera_PopupsPromptsAndComposers_ClicksReachThePluginManager()
+        public void Etcetera_PopupsPromptsAndComposers_ClicksReachThePluginManager()
         {
             StartPluginManager(RuntimePlatform.Android, "<UPDATE_POPUP_ON>TRUE</UPDATE_POPUP_ON>");
             AndroidEtceteraProvider etcetera = Provider<AndroidEtceteraProvider>();
@@ -260,7 +260,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J5_WKTags_FetchesTagFiles_CachesAndShowsInterstitialAndVideo()
+        public void WKTags_FetchesTagFiles_CachesAndShowsInterstitialAndVideo()
         {
             Serve("Tags/spring_inter", "<div>inter</div>");
             Serve("Tags/spring_video", "<div>video</div>");
@@ -328,7 +328,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J6_PopupWithIcon_LooksUpIcons_DrawsThePopupWithIcon_ClicksComeBack()
+        public void PopupWithIcon_LooksUpIcons_DrawsThePopupWithIcon_ClicksComeBack()
         {
             ServeAppLookups();
             Host.SetOperatingSystem("iPhone OS 9.3");
@@ -393,7 +393,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J7_PopupWithImage_DrawsTheImagePopup_OrForwardsTheClickOfThePMPopup()
+        public void PopupWithImage_DrawsTheImagePopup_OrForwardsTheClickOfThePMPopup()
         {
             Serve("img/promo.png", "\u0089PNG\r\n\u001a\n\0\0\0\rIHDR\0\0\u0001\0\0\0\0\u0080");
             StartPluginManager(RuntimePlatform.IPhonePlayer, string.Empty);
@@ -422,7 +422,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J8_Pushwoosh_ForwardsPushesAndLocalNotifications_TogglesAlerts()
+        public void Pushwoosh_ForwardsPushesAndLocalNotifications_TogglesAlerts()
         {
             StartPluginManager(RuntimePlatform.IPhonePlayer, string.Empty);
             IOSPushwooshProvider push = Provider<IOSPushwooshProvider>();
@@ -442,7 +442,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J9_iCloudInitialized_PauseCollectorRaisesItsEvent()
+        public void iCloudInitialized_PauseCollectorRaisesItsEvent()
         {
             PM.Utils.PMLogger.DEBUG = true;
             StartPluginManager(RuntimePlatform.IPhonePlayer, string.Empty);

@@ -47,7 +47,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J10_CornerSequenceShowsAndHidesTheTesterGUI()
+        public void CornerSequenceShowsAndHidesTheTesterGUI()
         {
             int shown = 0, touchesDisabled = 0, touchesEnabled = 0;
             PMTesterGUI.WasShownEvent += () => shown++;
@@ -118,7 +118,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J10_Buttons_DoWhatTheySay()
+        public void Buttons_DoWhatTheySay()
         {
             PMTesterGUI gui = ShownTesterGUI();
             int back = 0, inappsReset = 0;
@@ -168,7 +168,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J11_ConfigEditor_ListsEditsAddsRemovesAndAppliesTheConfig()
+        public void ConfigEditor_ListsEditsAddsRemovesAndAppliesTheConfig()
         {
             ShownTesterGUI();
             Assert.True(Host.IsDrawn("LEVELS") && Host.IsDrawn("12"));
@@ -287,7 +287,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J14_CampaignKey_DownloadsTheCampaign_AndShowsItOnTheCampaignScreen()
+        public void CampaignKey_DownloadsTheCampaign_AndShowsItOnTheCampaignScreen()
         {
             Serve("campaigns/spring.xml", "<campaign><title>Spring</title><banner_url>https://cdn.example/b.png</banner_url></campaign>");
             ShownTesterGUI();
@@ -330,7 +330,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J12_ProvidersScreen_CachesAndShowsAds_HidesWhileAnAdShows()
+        public void ProvidersScreen_CachesAndShowsAds_HidesWhileAnAdShows()
         {
             ShownTesterGUI();
             Host.Click("Show Providers");
@@ -368,7 +368,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J13_PlistScreen_ListsTheLocalParametersSorted()
+        public void PlistScreen_ListsTheLocalParametersSorted()
         {
             ShownTesterGUI();
             Host.Click("Show Plist");
