@@ -101,10 +101,10 @@ namespace CyroRex {
                 try {
                     Transform parent = GameManager.Instance.Vehicle.transform;
                     if(ghostLevelElement != null) {
-                        ghostObj = Instantiate(Resources.Load("Ghosts/Ghost_" + Settings.GameSettings.Instance.levelSettings.VehicleType)) as GameObject;
+                        ghostObj = Instantiate(Resources.Load(ghostPrefabPrefix + Settings.GameSettings.Instance.levelSettings.VehicleType)) as GameObject;
                     }
                     if(ghostObj == null) {
-                        ghostObj = Instantiate(Resources.Load("Ghosts/Ghost_" + Settings.GameSettings.Instance.levelSettings.VehicleType), parent.position, parent.rotation) as GameObject;
+                        ghostObj = Instantiate(Resources.Load(ghostPrefabPrefix + Settings.GameSettings.Instance.levelSettings.VehicleType), parent.position, parent.rotation) as GameObject;
                     }
                 } catch(Exception ex) {
                     Debug.LogWarning("GHOST ASSET NOT FOUND!!! " + ex);
@@ -205,8 +205,8 @@ namespace CyroRex {
             Debug.Log("=-->FILE SAVED<--=");
         }
 
-        private void HandleFailedWhenConnectingWithServer( string obj ) {
-            Debug.LogWarning("Error while uploading data " + obj);
+        private void HandleFailedWhenConnectingWithServer( string error ) {
+            Debug.LogWarning("Error while uploading data " + error);
         }
 
 
