@@ -358,38 +358,38 @@ namespace ParkingGame.Traffic_v2
 		}
 
 		public void NotifyWaitingCars(CrossroadSide side) {
-			var qu = carQueue[side];
+			var sideQueue = carQueue[side];
 			for (int i = IncommingGroups(side).Count - 1; i >= 0; i--) {
-				var wsd = qu[i];
-				for (int j = 0; j < wsd.Count; j++) {
-					if (lightsStates[(int)side] == LightState.Green && CanDrive(wsd[j], i, side, false)) {
-						AddCarToCrossRoad(wsd[j], i, side);
-						wsd[j].NotifyIsGreenLight();
+				var lineQueue = sideQueue[i];
+				for (int j = 0; j < lineQueue.Count; j++) {
+					if (lightsStates[(int)side] == LightState.Green && CanDrive(lineQueue[j], i, side, false)) {
+						AddCarToCrossRoad(lineQueue[j], i, side);
+						lineQueue[j].NotifyIsGreenLight();
 					}
 					else {
 						break;
 					}
 				}
 				for (int j = 0; j < carsOnCrossroad[side][i].Count; j++) {
-					wsd.Remove(carsOnCrossroad[side][i][j]);
+					lineQueue.Remove(carsOnCrossroad[side][i][j]);
 					carsOnCrossroad[side][i][j].WaitingOnCrossroad = false;
 				}
 			}
 		}
 
 		public void NotifyWaitingCarsGoRight(CrossroadSide side) {
-			var qu = carQueue[side];
+			var sideQueue = carQueue[side];
 			for (int i = IncommingGroups(side).Count - 1; i >= 0; i--) {
-				var wsd = qu[i];
-				if (wsd.Count == 0) {
+				var lineQueue = sideQueue[i];
+				if (lineQueue.Count == 0) {
 					continue;
 				}
-				var car = wsd[0];
+				var car = lineQueue[0];
 				if (lightsStates[(int)side] == LightState.Red && car.CarTurnDirection == Direction.Right && CanDrive(car, i,  side, false)) {
 					AddCarToCrossRoad(car, i, side);
 					car.NotifyIsGreenLight();
 					car.WaitingOnCrossroad = false;
-					wsd.RemoveAt(0);
+					lineQueue.RemoveAt(0);
 				}
 			}
 		}
@@ -451,17 +451,17 @@ namespace ParkingGame.Traffic_v2
 		}
 
 		bool CheckIfOutgointGroupIsFree(TrafficCarBehaviour car, int line, CrossroadSide side, bool register) {
-			TrafficLineGroup g = null;
+			TrafficLineGroup outgoingGroup = null;
 			if (register) {
-				g = ((RouteWrapperTraffic_v2)car.RouteWrapper).GetNextGroup() as TrafficLineGroup;
+				outgoingGroup = ((RouteWrapperTraffic_v2)car.RouteWrapper).GetNextGroup();
 			} else {
-				g = ((RouteWrapperTraffic_v2)car.RouteWrapper).GetCurrentGroup() as TrafficLineGroup;
+				outgoingGroup = ((RouteWrapperTraffic_v2)car.RouteWrapper).GetCurrentGroup();
 			}
 
 			for (int cSide = 0; cSide < 4; cSide++) {
-				var sQ = carsOnCrossroad[(CrossroadSide)cSide];
+				var sideCars = carsOnCrossroad[(CrossroadSide)cSide];
 				var cnt = 0;
-				for (int i = 0; i < sQ.Count; i++) {
+				for (int i = 0; i < sideCars.Count; i++) {
 					if (((CrossroadSide)cSide == side) && (line == i)) {
 						cnt++;
 						if (cnt >= 2) {
@@ -469,10 +469,10 @@ namespace ParkingGame.Traffic_v2
 						}
 					}
 					else {
-						var cSides = sQ[i];
-						for (int j = 0; j < cSides.Count; j++) {
-							var cG = ((RouteWrapperTraffic_v2)cSides[j].RouteWrapper).GetCurrentGroup();
-							if (cG != null && cG == g) {
+						var lineCars = sideCars[i];
+						for (int j = 0; j < lineCars.Count; j++) {
+							var carGroup = ((RouteWrapperTraffic_v2)lineCars[j].RouteWrapper).GetCurrentGroup();
+							if (carGroup != null && carGroup == outgoingGroup) {
 								return false;
 							}
 						}
