@@ -29,7 +29,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J20_AWinningRunIsRecordedAndSaved_AndPlaysBackAsAGhost()
+        public void AWinningRunIsRecordedAndSaved_AndPlaysBackAsAGhost()
         {
             Level level = PlayRecordedLevel(GameResult.Win, 0);
 

@@ -13,7 +13,7 @@ namespace Tests
         private static bool[] Active(GameObject[] lights) { return System.Array.ConvertAll(lights, l => l.activeSelf); }
 
         [Fact]
-        public void J17_StartCountdown_RedLights321_ThenGoAndTheCarIsReleased()
+        public void StartCountdown_RedLights321_ThenGoAndTheCarIsReleased()
         {
             Level level = Level.Load();
             int started = 0;
@@ -45,7 +45,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J18_CameraFarPlaneAndLodBias_FollowTheFps()
+        public void CameraFarPlaneAndLodBias_FollowTheFps()
         {
             Level level = Level.Load();
             Host.RunFor(3f, 1f / 20f);
@@ -63,7 +63,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J19_ToggleView_CyclesTheViews_AndResetsWithTheVehicle()
+        public void ToggleView_CyclesTheViews_AndResetsWithTheVehicle()
         {
             Level level = Level.Load();
             Host.Frame();
@@ -91,7 +91,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J22_GpsTarget_IsSetOnlyWhenAllWaypointsAreVisited()
+        public void GpsTarget_IsSetOnlyWhenAllWaypointsAreVisited()
         {
             Level level = Level.Load();
             Host.RunFor(4.5f);

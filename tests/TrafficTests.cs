@@ -36,7 +36,7 @@ namespace Tests
         private static bool Crossed(TrafficCarBehaviour car) { return car.Route.Count == 1; }
 
         [Fact]
-        public void J21_LightsCycle_LinesAlternate_RenderersFollow()
+        public void LightsCycle_LinesAlternate_RenderersFollow()
         {
             Build();
             var expected = new[] {
