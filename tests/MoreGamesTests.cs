@@ -31,7 +31,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J15_BannerShowsAfterItsAnimation_RotatesEveryRefreshRate_ClickOpensTheStore()
+        public void BannerShowsAfterItsAnimation_RotatesEveryRefreshRate_ClickOpensTheStore()
         {
             OpenWindow();
             Host.Frames(3);
@@ -93,7 +93,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J16_IconsShowTitleFrameStarsAndTexture_ClickOpensTheStoreOrTheInstalledApp()
+        public void IconsShowTitleFrameStarsAndTexture_ClickOpensTheStoreOrTheInstalledApp()
         {
             Device.SetInstalledApps("com.valvitix.trucks");
             ValvitixMoreGamesWindowManager window = OpenWindow();
